@@ -1,0 +1,13 @@
+using System.Runtime.InteropServices;
+
+namespace HwShellMenu
+{
+    public class Shlwapi
+    {
+        [DllImport("shlwapi.dll")]
+        public static extern bool PathIsNetworkPath(string pszPath);
+
+        [DllImport("shlwapi.dll")]
+        public static extern bool PathIsDirectory(string pszPath);
+    }
+}
