@@ -82,6 +82,7 @@ namespace ScreenSnipper
             }
             if (App.CAPTURE_TYPE.TOUCH == App.capture_type)
             {
+                BitmapCreator.SetFullBitmap(App.tempPicPath);
                 rectBKImage.Fill = new ImageBrush(BitmapCreator.GetFullScreenImage());
                 fingerTrack = new PointCollection();
                 line = new Polyline();
