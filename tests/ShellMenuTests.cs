@@ -6,6 +6,7 @@ using HwShellMenu;
 using HwShellMenu.Common;
 using HwShellMenu.Localization;
 using HwShellMenu.Localization.LanguageSource;
+using Microsoft.Win32;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -79,6 +80,15 @@ namespace Program.Tests
             Environment.SetEnvironmentVariable("UTIL_SUPPORT_PROPERTIES", null);
             HostStandIn.QueryMenu(out canShow, NewFile("setup.exe"));
             Assert.True(canShow);
+
+            // A paired phone's key without its name and connection values: no phone item.
+            using (RegistryKey pairPhone = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Galvorio\PCManager\HiShare\PairPhone2", true))
+            {
+                pairPhone.DeleteValue("DevName");
+                pairPhone.DeleteValue("isConnected");
+            }
+            menu = HostStandIn.QueryMenu(out canShow, NewFile("a.txt"));
+            Assert.Equal(new[] { "Send to nearby devices" }, menu.Items.OfType<ToolStripMenuItem>().Select(i => i.Text));
 
             HostStandIn.Stop();
             Assert.Null(HostStandIn.QueryMenu(out canShow, NewFile("a.txt")));

@@ -42,12 +42,21 @@ static int wieq(const wchar *a, size_t an, const wchar *b, size_t bn)
     return 1;
 }
 
+/* The path in UTF-8, with backslashes read as folder separators. */
 static char *unix_path(const wchar *path)
 {
-    size_t n = wlen(path);
-    char *s = malloc(n + 1);
-    for (size_t i = 0; i < n; i++) s[i] = path[i] == '\\' ? '/' : (char)path[i];
-    s[n] = 0;
+    size_t n = wlen(path), o = 0;
+    char *s = malloc(3 * n + 1);
+    for (size_t i = 0; i < n; i++) {
+        uint32_t c = path[i];
+        if (c >= 0xD800 && c < 0xDC00 && i + 1 < n) c = 0x10000 + ((c - 0xD800) << 10) + (path[++i] - 0xDC00);
+        if (c == '\\') s[o++] = '/';
+        else if (c < 0x80) s[o++] = (char)c;
+        else if (c < 0x800) { s[o++] = (char)(0xC0 | c >> 6); s[o++] = (char)(0x80 | (c & 0x3F)); }
+        else if (c < 0x10000) { s[o++] = (char)(0xE0 | c >> 12); s[o++] = (char)(0x80 | (c >> 6 & 0x3F)); s[o++] = (char)(0x80 | (c & 0x3F)); }
+        else { s[o++] = (char)(0xF0 | c >> 18); s[o++] = (char)(0x80 | (c >> 12 & 0x3F)); s[o++] = (char)(0x80 | (c >> 6 & 0x3F)); s[o++] = (char)(0x80 | (c & 0x3F)); }
+    }
+    s[o] = 0;
     return s;
 }
 
@@ -204,18 +213,17 @@ void *GetDpiForMonitor(void *monitor, int type, int *x, int *y)
     return 0;
 }
 
-/* Shlwapi: a UNC path (\\server\share) is a network path; a folder is a directory. */
-int PathIsNetworkPath(const char *path)
+/* Shlwapi (the wide forms): a UNC path (\\server\share) is a network path; a folder is a directory. */
+int PathIsNetworkPathW(const wchar *path)
 {
     return path && ((path[0] == '\\' && path[1] == '\\') || (path[0] == '/' && path[1] == '/'));
 }
 
-int PathIsDirectory(const char *path)
+int PathIsDirectoryW(const wchar *path)
 {
-    char buf[4096];
+    char *name = unix_path(path);
     struct stat st;
-    snprintf(buf, sizeof buf, "%s", path);
-    for (char *p = buf; *p; p++)
-        if (*p == '\\') *p = '/';
-    return stat(buf, &st) == 0 && S_ISDIR(st.st_mode);
+    int is_dir = stat(name, &st) == 0 && S_ISDIR(st.st_mode);
+    free(name);
+    return is_dir;
 }

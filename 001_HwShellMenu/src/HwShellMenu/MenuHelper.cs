@@ -271,7 +271,7 @@ namespace HwShellMenu
 
             if (strMenu.IndexOf("?") != -1)
             {
-                strMenu = "Send to nearby devices";
+                strMenu = "Send to \"{0}\"";
             }
 
             return strMenu;
@@ -361,7 +361,10 @@ namespace HwShellMenu
             objStartInfo.Arguments = cmdString;
 
             //启动 
-            System.Diagnostics.Process.Start(objStartInfo).WaitForExit();
+            using (System.Diagnostics.Process process = System.Diagnostics.Process.Start(objStartInfo))
+            {
+                process.WaitForExit();
+            }
         }
 catch (System.Exception) { }
         }
@@ -381,7 +384,7 @@ catch (System.Exception) { }
             if (bom[0] == 0xef && bom[1] == 0xbb && bom[2] == 0xbf) return System.Text.Encoding.UTF8;
             if (bom[0] == 0xff && bom[1] == 0xfe) return System.Text.Encoding.Unicode; //UTF-16LE
             if (bom[0] == 0xfe && bom[1] == 0xff) return System.Text.Encoding.BigEndianUnicode; //UTF-16BE
-            if (bom[0] == 0 && bom[1] == 0 && bom[2] == 0xfe && bom[3] == 0xff) return System.Text.Encoding.UTF32;
+            if (bom[0] == 0 && bom[1] == 0 && bom[2] == 0xfe && bom[3] == 0xff) return new System.Text.UTF32Encoding(true, true); //UTF-32BE
             return System.Text.Encoding.ASCII;
         }
 

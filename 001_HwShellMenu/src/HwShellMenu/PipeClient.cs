@@ -23,12 +23,14 @@ namespace HwShellMenu
         {
             try
             {
-                NamedPipeClientStream pipeStream = (NamedPipeClientStream)(result.AsyncState);
-                pipeStream.EndWrite(result);
-                pipeStream.Flush();
+                using (NamedPipeClientStream pipeStream = (NamedPipeClientStream)(result.AsyncState))
+                {
+                    pipeStream.EndWrite(result);
+                    pipeStream.Flush();
 
-                pipeStream.Close();
-                pipeStream.Dispose();
+                    pipeStream.Close();
+                    pipeStream.Dispose();
+                }
             }
             catch (Exception ex)
             { }

@@ -4,10 +4,10 @@ namespace HwShellMenu
 {
     public class Shlwapi
     {
-        [DllImport("shlwapi.dll")]
+        [DllImport("shlwapi.dll", CharSet = CharSet.Unicode)]
         public static extern bool PathIsNetworkPath(string pszPath);
 
-        [DllImport("shlwapi.dll")]
+        [DllImport("shlwapi.dll", CharSet = CharSet.Unicode)]
         public static extern bool PathIsDirectory(string pszPath);
     }
 }

@@ -177,7 +177,7 @@ namespace Galvorio.COM.HwShareMenu
             RegistryKey keyHwPairPhone2 = currentRegKey.OpenSubKey(@"SOFTWARE\Galvorio\PCManager\HiShare\PairPhone2", true);
             if (keyHwPairPhone2 != null)
             {
-                PhoneName = keyHwPairPhone2.GetValue("DevName").ToString();
+                PhoneName = keyHwPairPhone2.GetValue("DevName", PhoneName).ToString();
                 keyHwPairPhone2.Close();
             }
             currentRegKey.Close();
@@ -193,7 +193,7 @@ namespace Galvorio.COM.HwShareMenu
             RegistryKey keyHwPairPhone2 = currentRegKey.OpenSubKey(@"SOFTWARE\Galvorio\PCManager\HiShare\PairPhone2", true);
             if (keyHwPairPhone2 != null)
             {
-                var value = keyHwPairPhone2.GetValue("isPaired").ToString();
+                var value = keyHwPairPhone2.GetValue("isPaired")?.ToString();
                 keyHwPairPhone2.Close();
                 if ("1".Equals(value))
                 {
@@ -213,7 +213,7 @@ namespace Galvorio.COM.HwShareMenu
             RegistryKey keyHwPairPhone2 = currentRegKey.OpenSubKey(@"SOFTWARE\Galvorio\PCManager\HiShare\PairPhone2", true);
             if (keyHwPairPhone2 != null)
             {
-                var value = keyHwPairPhone2.GetValue("isConnected").ToString();
+                var value = keyHwPairPhone2.GetValue("isConnected")?.ToString();
                 keyHwPairPhone2.Close();
                 if ("1".Equals(value))
                 {
@@ -259,7 +259,7 @@ namespace Galvorio.COM.HwShareMenu
                     {
                         var fileInfo = new FileInfo(path.ToString());
 
-                        if (fileInfo.Extension == ".lnk" || fileInfo.Extension == ".url")
+                        if (string.Equals(fileInfo.Extension, ".lnk", StringComparison.OrdinalIgnoreCase) || string.Equals(fileInfo.Extension, ".url", StringComparison.OrdinalIgnoreCase))
                         {
                             strTest = "TEST========.lnk or .url" + System.Environment.NewLine;
                             System.IO.File.AppendAllText("C:\\ProgramData\\Comms\\PCManager\\log\\HWShareMenu.txt", strTest);
@@ -324,7 +324,7 @@ namespace Galvorio.COM.HwShareMenu
                     {
                         var fileInfo = new FileInfo(path.ToString());
 
-                        if (fileInfo.Extension == ".lnk" || fileInfo.Extension == ".url")
+                        if (string.Equals(fileInfo.Extension, ".lnk", StringComparison.OrdinalIgnoreCase) || string.Equals(fileInfo.Extension, ".url", StringComparison.OrdinalIgnoreCase))
                         {
                             //ignore lnk and url fiels
                         }

@@ -126,9 +126,14 @@ namespace HwShellMenu.Localization.LanguageSource
 
                 for (int i = row_index_header + 1; i < this.Table.Rows.Count; i++)
                 {
+                    LocalizationItemType itemType;
+                    if (!Enum.TryParse(this.Table.Rows[i][col_index_type].ToString(), out itemType))
+                    {
+                        continue;
+                    }
                     LocalizationItem item = new LocalizationItem()
                     {
-                        LocalizationItemType = (LocalizationItemType)Enum.Parse(typeof(LocalizationItemType), this.Table.Rows[i][col_index_type].ToString()),
+                        LocalizationItemType = itemType,
                         Key = this.Table.Rows[i][col_index_key].ToString(),
                         Value = this.Table.Rows[i][col_index_lan].ToString(),
                     };
