@@ -68,9 +68,9 @@ namespace ScreenSnipper
         /// </summary>
         public static IntPtr foreWnd = IntPtr.Zero;
         /// <summary>
-        /// Returns the first process with the same name but a different Id, when the executing
-        /// assembly's path (forward slashes turned to backslashes) equals the current process's
-        /// main module path; otherwise null.
+        /// Returns the first process with the same name but a different Id whose main module path
+        /// equals the executing assembly's path (forward slashes turned to backslashes); otherwise
+        /// null.
         /// </summary>
         public static Process GetRunningInstance()
         {
@@ -78,7 +78,7 @@ namespace ScreenSnipper
             foreach (Process process in Process.GetProcessesByName(currentProcess.ProcessName))
             {
                 if (process.Id != currentProcess.Id
-                    && Assembly.GetExecutingAssembly().Location.Replace("/", @"\") == currentProcess.MainModule.FileName)
+                    && Assembly.GetExecutingAssembly().Location.Replace("/", @"\") == process.MainModule.FileName)
                 {
                     return process;
                 }

@@ -434,7 +434,10 @@ namespace ScreenSnipper
                             if (File.Exists(filename))
                             {
                                 shotOk = true;
-                                System.Windows.Forms.Clipboard.SetImage(new System.Drawing.Bitmap(filename));
+                                using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(filename))
+                                {
+                                    System.Windows.Forms.Clipboard.SetImage(bitmap);
+                                }
                                 Util.ShowSnipperImage(filename);
                                 MainWindowExit();
                             }
@@ -496,7 +499,10 @@ namespace ScreenSnipper
                             {                                
                                 try
                                 {
-                                    System.Windows.Forms.Clipboard.SetImage(new System.Drawing.Bitmap(filename));
+                                    using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(filename))
+                                    {
+                                        System.Windows.Forms.Clipboard.SetImage(bitmap);
+                                    }
                                     Util.ShowSnipperImage(filename);
                                     shotOk = true;
                                     MainWindowExit();
@@ -639,6 +645,10 @@ namespace ScreenSnipper
             }
             else if (App.capture_type == App.CAPTURE_TYPE.ARBITARY)
             {
+                lock(lockObj)
+                {
+                    totalFingers++;
+                }
                 rectMask.StrokeThickness = 0;
                 fingerWhenArbitary = true;
             }
@@ -726,7 +736,7 @@ namespace ScreenSnipper
                         }
                         else
                         {
-                            angle.Add(1.57);
+                            relativeAngles.Add(1.57);
                         }
                     }
                     MyRect minRect = PointCalculator.FindMinRect(fingerTrack);
@@ -804,6 +814,7 @@ namespace ScreenSnipper
                                 }
                                 catch (Exception fullscreen_exp)
                                 {
+                                    logger.Error("fullscreen capture fail" + fullscreen_exp.ToString());
                                     ResetState();
                                 }
                             }
@@ -848,7 +859,10 @@ namespace ScreenSnipper
                             {     
                                 try
                                 {
-                                    System.Windows.Forms.Clipboard.SetImage(new System.Drawing.Bitmap(filename));
+                                    using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(filename))
+                                    {
+                                        System.Windows.Forms.Clipboard.SetImage(bitmap);
+                                    }
                                     Util.ShowSnipperImage(filename);
                                     shotOk = true;
                                     MainWindowExit();                                    
@@ -913,7 +927,10 @@ namespace ScreenSnipper
                             {                                
                                 try
                                 {
-                                    System.Windows.Forms.Clipboard.SetImage(new System.Drawing.Bitmap(filename));
+                                    using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(filename))
+                                    {
+                                        System.Windows.Forms.Clipboard.SetImage(bitmap);
+                                    }
                                     Util.ShowSnipperImage(filename);
                                     shotOk = true;
                                     MainWindowExit();
@@ -938,6 +955,7 @@ namespace ScreenSnipper
                             catch (Exception exc)
                             {
                                 MainWindowExit();
+                                return;
                             }
                             bool cut_ret = false;
                             if (wnd != IntPtr.Zero)
@@ -966,7 +984,10 @@ namespace ScreenSnipper
                                 try
                                 {
                                     Util.ShowSnipperImage(filename);
-                                    System.Windows.Forms.Clipboard.SetImage(new System.Drawing.Bitmap(filename));
+                                    using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(filename))
+                                    {
+                                        System.Windows.Forms.Clipboard.SetImage(bitmap);
+                                    }
                                     shotOk = true;
                                     MainWindowExit();
                                 }

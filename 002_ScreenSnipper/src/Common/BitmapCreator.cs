@@ -79,11 +79,11 @@ namespace ScreenSnipper.Common
 
 
         /// <summary>
-        /// Returns false only when no capture is held; if any step throws, the error is logged and
-        /// true is still returned.
+        /// Returns false when no capture is held, or when a step throws, after the error is logged.
         /// </summary>
         public static bool SaveBitmapImageIntoFile(string filePath, int x, int y, int width, int height)
         {
+            Bitmap temp = null;
             try
             {
                 if (null == fullscreen_image)
@@ -91,7 +91,7 @@ namespace ScreenSnipper.Common
                     return false;
                 }
 
-                Bitmap temp = new Bitmap(width, height);
+                temp = new Bitmap(width, height);
                 using (Graphics gh = Graphics.FromImage(temp))
                 {
                     // For x=100, y=50, width=300 and height=200, the source area
@@ -118,6 +118,8 @@ namespace ScreenSnipper.Common
             catch (Exception)
             {
                  new BitmapCreator().logger.Error("SaveBitmapImageIntoFile false");
+                 temp?.Dispose();
+                 return false;
             }
             return true;
         }
@@ -142,6 +144,7 @@ namespace ScreenSnipper.Common
             catch (Exception)
             {
                 new BitmapCreator().logger.Error("SaveBitmapImageIntoFile false");
+                return false;
             }
             return true;
         }

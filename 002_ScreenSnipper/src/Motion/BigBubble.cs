@@ -1,7 +1,8 @@
 /*
  * Draws a cyan disc, 50 units across and centred on the canvas origin, that starts fading as soon
- * as it is built. A DispatcherTimer lowers the canvas opacity on each tick. X and Y move the
- * canvas through Canvas.Left and Canvas.Top, so they place the centre of the disc.
+ * as it is built. A DispatcherTimer lowers the canvas opacity on each tick and stops when it is
+ * gone. X and Y move the canvas through Canvas.Left and Canvas.Top, so they place the centre of
+ * the disc.
  */
 using System;
 using System.Windows;
@@ -68,6 +69,10 @@ namespace ScreenSnipper.Motion
             // This lowers the canvas's own Opacity, which fades the child disc with it; the disc's
             // own opacity stays at 1.
             Opacity = Opacity - opacDec;
+            if (Opacity <= 0)
+            {
+                this._timer.Stop();
+            }
         }
     }
 }
