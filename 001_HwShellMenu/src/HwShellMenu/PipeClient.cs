@@ -23,11 +23,14 @@ namespace HwShellMenu
         {
             try
             {
-                using (NamedPipeClientStream pipeStream = (NamedPipeClientStream)(result.AsyncState))
+                NamedPipeClientStream pipeStream = (NamedPipeClientStream)(result.AsyncState);
+                try
                 {
                     pipeStream.EndWrite(result);
                     pipeStream.Flush();
-
+                }
+                finally
+                {
                     pipeStream.Close();
                     pipeStream.Dispose();
                 }
