@@ -141,7 +141,7 @@ namespace HwShellMenu
         public static string GetHwShareMenuValue()
         {
             // Default value.
-            string strMenu = "Send to nearby devices";
+            string strMenu = Settings.DEFAULT_VALUE_HWSHARE;
 
             try
             {
@@ -201,7 +201,7 @@ namespace HwShellMenu
 
             if (strMenu.IndexOf("?") != -1)
             {
-                strMenu = "Send to nearby devices";
+                strMenu = Settings.DEFAULT_VALUE_HWSHARE;
             }
 
             return strMenu;
@@ -211,7 +211,7 @@ namespace HwShellMenu
         public static string GetHwSharePhoneMenuValue()
         {
             // Default value.
-            string strMenu = "Send to \"{0}\"";
+            string strMenu = Settings.DEFAULT_VALUE_HWSHARE_MYPHONE;
 
             try
             {
@@ -271,7 +271,7 @@ namespace HwShellMenu
 
             if (strMenu.IndexOf("?") != -1)
             {
-                strMenu = "Send to \"{0}\"";
+                strMenu = Settings.DEFAULT_VALUE_HWSHARE_MYPHONE;
             }
 
             return strMenu;
@@ -281,7 +281,7 @@ namespace HwShellMenu
         public static string GetMTPMenuValue()
         {
             // Default value.
-            string strMenu = "Send to {0}";
+            string strMenu = Settings.DEFAULT_VALUE_MTP;
 
             try
             {

@@ -29,7 +29,7 @@ namespace Galvorio.COM.HwShareMenu
             String strTest = "TEST========CanShowMenu begin" + System.Environment.NewLine;
             System.IO.File.AppendAllText("C:\\ProgramData\\Comms\\PCManager\\log\\HWShareMenu.txt", strTest);
 
-            if (System.Diagnostics.Process.GetProcessesByName("MBAMessageCenter").Length == 0)
+            if (System.Diagnostics.Process.GetProcessesByName(Settings.SYNERGY_PROCESS_NAME).Length == 0)
             {
                 return false;
             }
@@ -51,7 +51,7 @@ namespace Galvorio.COM.HwShareMenu
                 {
                     foreach (var path in this.SelectedItemPaths)
                     {
-                        var fileInfo = new FileInfo(path.ToString());
+                        var fileInfo = new FileInfo(path);
 
                         if (string.Equals(fileInfo.Extension, ".exe", StringComparison.CurrentCultureIgnoreCase) ||
                            (string.Equals(fileInfo.Extension, ".apk", StringComparison.CurrentCultureIgnoreCase)))
@@ -76,7 +76,7 @@ namespace Galvorio.COM.HwShareMenu
             String strTest = "TEST========CreateMenu" + System.Environment.NewLine;
             System.IO.File.AppendAllText("C:\\ProgramData\\Comms\\PCManager\\log\\HWShareMenu.txt", strTest);
 
-            if (System.Diagnostics.Process.GetProcessesByName("MBAMessageCenter").Length == 0)
+            if (System.Diagnostics.Process.GetProcessesByName(Settings.SYNERGY_PROCESS_NAME).Length == 0)
             {
                 strTest = "TEST========MessageCenter error" + System.Environment.NewLine;
                 System.IO.File.AppendAllText("C:\\ProgramData\\Comms\\PCManager\\log\\HWShareMenu.txt", strTest);
@@ -243,21 +243,21 @@ namespace Galvorio.COM.HwShareMenu
 
                 foreach (var path in this.SelectedItemPaths)
                 {
-                    if (Shlwapi.PathIsNetworkPath(path.ToString()))
+                    if (Shlwapi.PathIsNetworkPath(path))
                     {
                         strTest = "TEST========PathIsNetworkPath" + System.Environment.NewLine;
                         System.IO.File.AppendAllText("C:\\ProgramData\\Comms\\PCManager\\log\\HWShareMenu.txt", strTest);
                         return;
                     }
 
-                    if (Shlwapi.PathIsDirectory(path.ToString()))
+                    if (Shlwapi.PathIsDirectory(path))
                     {
                         strTest = "TEST========PathIsDirectory" + System.Environment.NewLine;
                         System.IO.File.AppendAllText("C:\\ProgramData\\Comms\\PCManager\\log\\HWShareMenu.txt", strTest);
                     }
                     else
                     {
-                        var fileInfo = new FileInfo(path.ToString());
+                        var fileInfo = new FileInfo(path);
 
                         if (string.Equals(fileInfo.Extension, ".lnk", StringComparison.OrdinalIgnoreCase) || string.Equals(fileInfo.Extension, ".url", StringComparison.OrdinalIgnoreCase))
                         {
@@ -285,7 +285,7 @@ namespace Galvorio.COM.HwShareMenu
                     {
                         strTest = "TEST========Send!" + System.Environment.NewLine;
                         System.IO.File.AppendAllText("C:\\ProgramData\\Comms\\PCManager\\log\\HWShareMenu.txt", strTest);
-                        pipeClient.Send(pipeMsg, "PIPE_HW_MENU", 1000);
+                        pipeClient.Send(pipeMsg, Settings.SYSNERGY_HWSHARE_PIPENAME, 1000);
                         strTest = "TEST========Send OK!" + System.Environment.NewLine;
                         System.IO.File.AppendAllText("C:\\ProgramData\\Comms\\PCManager\\log\\HWShareMenu.txt", strTest);
                     });
@@ -315,14 +315,14 @@ namespace Galvorio.COM.HwShareMenu
                 string pipeMsg = string.Empty;
                 foreach (var path in this.SelectedItemPaths)
                 {
-                    if (Shlwapi.PathIsNetworkPath(path.ToString()))
+                    if (Shlwapi.PathIsNetworkPath(path))
                     {
                         return;
                     }
 
-                    if (!Shlwapi.PathIsDirectory(path.ToString()))
+                    if (!Shlwapi.PathIsDirectory(path))
                     {
-                        var fileInfo = new FileInfo(path.ToString());
+                        var fileInfo = new FileInfo(path);
 
                         if (string.Equals(fileInfo.Extension, ".lnk", StringComparison.OrdinalIgnoreCase) || string.Equals(fileInfo.Extension, ".url", StringComparison.OrdinalIgnoreCase))
                         {
@@ -346,7 +346,7 @@ namespace Galvorio.COM.HwShareMenu
                     var pipeClient = new PipeClient();
                     Task.Run(() =>
                     {
-                        pipeClient.Send(pipeMsg, "PIPE_HW_MENU", 1000);
+                        pipeClient.Send(pipeMsg, Settings.SYSNERGY_HWSHARE_PIPENAME, 1000);
                     });
                 }
             }
