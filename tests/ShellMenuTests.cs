@@ -58,7 +58,7 @@ namespace Program.Tests
                 LanguageCode = "de-DE",
                 LocalizationItem = new[] { new LocalizationItem { LocalizationItemType = LocalizationItemType.String, Key = "HW_SHELL_MENU_HWSHARE", Value = "An Geräte in der Nähe senden" } },
             };
-            TranslationImportManager.WirteLocalizationFile(written, path);
+            TranslationImportManager.WriteLocalizationFile(written, path);
 
             LocalizationList read = SerializerHelper.DeSerializeXML<LocalizationList>(path);
             read.BuildDictLocalization();

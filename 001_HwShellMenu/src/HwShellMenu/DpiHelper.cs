@@ -53,7 +53,6 @@ namespace HwShellMenu
 
         public int GetDPI()
         {
-            int primaryScreenDPI;
             IntPtr monitorFromPoint = MonitorFromPoint(new POINTSTRUCT(1, 1), MONITOR_DEFAULTTONEAREST);
             if ((int)monitorFromPoint == 0)
             {
@@ -62,8 +61,7 @@ namespace HwShellMenu
             int dpiX;
             int dpiY;
             GetDpiForMonitor(monitorFromPoint, MDT_EFFECTIVE_DPI, out dpiX, out dpiY);
-            primaryScreenDPI = dpiX;
-            return primaryScreenDPI;
+            return dpiX;
         }
 
         public struct POINTSTRUCT

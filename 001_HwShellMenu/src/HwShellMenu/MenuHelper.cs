@@ -16,7 +16,7 @@ namespace HwShellMenu
         public static extern bool FreeLibrary(IntPtr dlladdress);
 
         [DllImport("Kernel32.dll")]
-        public static extern IntPtr GetProcAddress(IntPtr hModule, string IpProcessName);
+        public static extern IntPtr GetProcAddress(IntPtr hModule, string lpProcName);
 
         private static string DLL_NAME_UTIL = "Util.dll";
         private static string FUNC_NAME_GETSUPPORTPLUGIN = "GetSupportPlugin";
@@ -128,9 +128,9 @@ namespace HwShellMenu
                 return false;
             }
 
-            funIsItVersion funIsItVersion = Marshal.GetDelegateForFunctionPointer(pFunc, typeof(funIsItVersion)) as funIsItVersion;
+            funIsItVersion isItVersion = Marshal.GetDelegateForFunctionPointer(pFunc, typeof(funIsItVersion)) as funIsItVersion;
                 
-            bool bFlag = (byte)funIsItVersion() != 0 ? true : false;
+            bool bFlag = (byte)isItVersion() != 0;
 
             FreeLibrary(hLib);
 

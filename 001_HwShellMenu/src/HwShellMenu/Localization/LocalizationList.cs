@@ -59,7 +59,7 @@ namespace HwShellMenu.Localization {
             if (this.LocalizationItem == null || this.LocalizationItem.Length == 0)
             {
                 return;
-            };
+            }
 
             DictLocalization = new System.Collections.Generic.Dictionary<string, string>();
 

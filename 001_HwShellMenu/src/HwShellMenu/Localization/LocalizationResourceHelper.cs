@@ -63,15 +63,15 @@ namespace HwShellMenu.Localization
         private static string GetRegistryKeyValue(string registry, string valueName)
         {
             string strValue = string.Empty;
-            Microsoft.Win32.RegistryKey hkml = Microsoft.Win32.Registry.CurrentUser; 
-            Microsoft.Win32.RegistryKey software = hkml.OpenSubKey(registry, true); 
+            Microsoft.Win32.RegistryKey currentUser = Microsoft.Win32.Registry.CurrentUser; 
+            Microsoft.Win32.RegistryKey software = currentUser.OpenSubKey(registry, true); 
             if (software != null)
             {
                 strValue = software.GetValue(valueName).ToString();
                 software.Close();
             }
 
-            hkml.Close();
+            currentUser.Close();
 
             return strValue;
         }

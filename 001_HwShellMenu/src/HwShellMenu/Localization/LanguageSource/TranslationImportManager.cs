@@ -37,10 +37,10 @@ namespace HwShellMenu.Localization.LanguageSource
             try
             {
                 conn.Open();
-                string sql = "Sheet1";
-                OleDbDataAdapter ada = new OleDbDataAdapter(string.Format("SELECT * FROM  [{0}$]", sql), conn);
+                string sheetName = "Sheet1";
+                OleDbDataAdapter ada = new OleDbDataAdapter(string.Format("SELECT * FROM  [{0}$]", sheetName), conn);
                 DataSet set = new DataSet();
-                ada.Fill(set, sql);
+                ada.Fill(set, sheetName);
                 conn.Close();
 
                 if (set != null && set.Tables.Count > 0)
@@ -110,7 +110,7 @@ namespace HwShellMenu.Localization.LanguageSource
                     return;
                 }
 
-                lanPath = string.Format("{0}", this.LanDirectory);
+                lanPath = this.LanDirectory;
 
                 //Create Language directory.
                 if (!Directory.Exists(lanPath))
@@ -142,14 +142,14 @@ namespace HwShellMenu.Localization.LanguageSource
 
                 localizations.LocalizationItem = localizationItems.ToArray();
 
-                WirteLocalizationFile(localizations, string.Format("{0}\\{1}.xml", lanPath, lanName));
+                WriteLocalizationFile(localizations, string.Format("{0}\\{1}.xml", lanPath, lanName));
             }
             catch (Exception)
             {
             }
         }
 
-        public static void WirteLocalizationFile(LocalizationList localizations, string xmlPath)
+        public static void WriteLocalizationFile(LocalizationList localizations, string xmlPath)
         {
             try
             {
