@@ -113,7 +113,7 @@ namespace ScreenSnipper
             logger.Debug("输入参数个数为" + e.Args.Length);
             for (int i = 0; i < e.Args.Length; i++)
             {
-                logger.Debug("e.Args[i]=" + e.Args[i].ToString());
+                logger.Debug("e.Args[i]=" + e.Args[i]);
             }
             
             // The mode letters are compared after ToLower, so \F and \f both select full screen.

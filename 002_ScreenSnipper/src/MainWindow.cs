@@ -161,7 +161,7 @@ namespace ScreenSnipper
             {
                 y2 = (int)Math.Round(this.Height);
             }
-            string path_str = string.Format("M"
+            string path_str = "M"
                 + x1 + "," + y1 + " "
                 + "L" + x1 + "," + y2 + " "
                 + x2 + "," + y2 + " "
@@ -170,7 +170,7 @@ namespace ScreenSnipper
                 + 0 + "," + 0 + " "
                 + "L" + (int)Math.Round(this.Width) + "," + 0 + " "
                 + (int)Math.Round(this.Width) + "," + (int)Math.Round(this.Height) + " "
-                + 0 + "," + (int)Math.Round(this.Height) + " z");
+                + 0 + "," + (int)Math.Round(this.Height) + " z";
             rectMask.Data = Geometry.Parse(path_str);
         }
 
@@ -250,9 +250,9 @@ namespace ScreenSnipper
 
         private void DeleteTempFile()
         {
-            if (File.Exists("C:\\ProgramData\\Comms\\PCManager\\capture_{0}.bmp"))
+            if (File.Exists(ConstVar.tempPicPath))
             {
-                File.Delete("C:\\ProgramData\\Comms\\PCManager\\capture_{0}.bmp");
+                File.Delete(ConstVar.tempPicPath);
             }
             if (File.Exists("C:\\ProgramData\\Comms\\PCManager\\fingertemp.bmp"))
             {

@@ -33,8 +33,7 @@ namespace ScreenSnipper.Motion
             dot.Fill = new SolidColorBrush(Color.FromArgb(255, 54, 201, 217));
 
             
-            double opacity = 1;
-            dot.Opacity = opacity;
+            dot.Opacity = 1;
             // Offsetting by half the size puts the centre of the disc at the canvas origin.
             dot.SetValue(LeftProperty, -dot.Width / 2);
             dot.SetValue(TopProperty, -dot.Height / 2);
@@ -46,12 +45,12 @@ namespace ScreenSnipper.Motion
         public double X
         {
             get { return (double)GetValue(LeftProperty); }
-            set { SetValue(LeftProperty, (double)value); }
+            set { SetValue(LeftProperty, value); }
         }
         public double Y
         {
             get { return (double)GetValue(TopProperty); }
-            set { SetValue(TopProperty, (double)value); }
+            set { SetValue(TopProperty, value); }
         }
 
         private void Start()

@@ -20,16 +20,15 @@ namespace ScreenSnipper.Motion
 
         public Dot(double size)
         {
-            double opacity = 1;
-            // The argument is overwritten: Random.Next(1, 10) gives a diameter from 1 to 9,
+            // The argument is overwritten: Random.Next(SIZE_MIN, SIZE_MAX) gives a diameter from 1 to 9,
             // because the upper bound is exclusive.
-            size = GlobalValue.random.Next(1, 10);
+            size = GlobalValue.random.Next(GlobalValue.SIZE_MIN, GlobalValue.SIZE_MAX);
             Ellipse dot = new Ellipse();
             dot.Width = size;
             dot.Height = size;
             dot.Fill = new SolidColorBrush(Color.FromArgb(255, 54, 201, 217));
 
-            dot.Opacity = opacity;
+            dot.Opacity = 1;
             dot.SetValue(LeftProperty, -dot.Width / 2);
             dot.SetValue(TopProperty, -dot.Height / 2);
 
@@ -38,12 +37,12 @@ namespace ScreenSnipper.Motion
         public double X
         {
             get { return (double)GetValue(LeftProperty); }
-            set { SetValue(LeftProperty, (double)value); }
+            set { SetValue(LeftProperty, value); }
         }
         public double Y
         {
             get { return (double)GetValue(TopProperty); }
-            set { SetValue(TopProperty, (double)value); }
+            set { SetValue(TopProperty, value); }
         }
 
         /// <summary>
